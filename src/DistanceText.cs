@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class DistanceText : MonoBehaviour
+{
+    UILabel label;
+
+    void Start()
+    {
+        label = GetComponent<UILabel>();
+    }
+
+    void Update()
+    {
+        float a = PlaneController.distance;
+        // Example: distance 1000 shows "5.40m"; "n2" adds culture-specific group separators.
+        label.text = ((a / 100) * 0.54f).ToString("n2") + "m";
+    }
+}

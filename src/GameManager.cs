@@ -269,6 +269,8 @@ public class GameManager : Singleton<GameManager>
 						Time.timeScale = 0;
 						AdmobAdAndroid.Instance().HideBannerAd();
 				}
+
+				stateManager.Update ();
 		}
 
 		//Inicia o processo de carregamento do jogo

@@ -47,6 +47,14 @@ public abstract class Fixture
 		return Plane ();
 	}
 
+	// Holds W on the runway until the plane is past take-off speed.
+	protected static PlaneController Speed (PlaneController plane)
+	{
+		Input.held.Add (KeyCode.W);
+		Engine.Run (60);
+		return plane;
+	}
+
 	protected static PlaneController Plane ()
 	{
 		return GameObject.FindGameObjectWithTag ("VEHICLE").GetComponent<PlaneController> ();

@@ -8,14 +8,6 @@ public class FlightTests : Fixture
 		return plane.transform.rotation.eulerAngles.y;
 	}
 
-	// Holds W on the runway until the plane is past take-off speed.
-	static PlaneController Speed (PlaneController plane)
-	{
-		Input.held.Add (KeyCode.W);
-		Engine.Run (60);
-		return plane;
-	}
-
 	[Fact]
 	public void ThrottleFollowsTheKeysAndStaysUpInTheAir ()
 	{

@@ -15,7 +15,7 @@ public class GameFlowTests : Fixture
 		Assert.False (manager.isInterstitialPending ());
 		Assert.Equal (1, AdmobAdAndroid.Instance ().interstitialsShown);
 		Assert.Equal (1, PlayerInfo.currentPlay);
-		Assert.Equal (1, PlayerPrefs.GetInt ("currentPlay"));
+		Assert.Contains ("currentPlay=1", System.IO.File.ReadAllText ("PlayerPrefs.txt"));
 		Assert.Equal (PlayerInfo.currentUnlockedLevel, manager.currentLevelIndex);
 	}
 

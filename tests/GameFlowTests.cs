@@ -122,7 +122,7 @@ public class GameFlowTests : Fixture
 		manager.BackToMenu ();
 		Engine.Run (5);
 		Assert.Equal (1, Count ("WindowLevelSelection(Clone)"));
-		Assert.Equal (1, Count ("WindowMainMenu(Clone)") + Count ("GameManager"));
+		Assert.Equal (0, Count ("WindowMainMenu(Clone)"));
 		Assert.Same (manager.gameStates.initial, State);
 		Assert.Null (GameObject.FindGameObjectWithTag ("VEHICLE"));
 		Assert.False (AdmobAdAndroid.Instance ().bannerShown);

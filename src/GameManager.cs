@@ -156,6 +156,11 @@ public class GameManager : Singleton<GameManager>
 
 				yield return wwwJSON;
 				var rootNode = JSON.Parse(wwwJSON.text);
+				if(rootNode == null)
+				{
+						wwwJSON.Dispose ();
+						yield break;
+				}
 				// The int overload of Random.Range excludes the maximum, so this picks a position
 				// from 1 to 4 of adCode.
 				int randomVal = (int)Mathf.RoundToInt (Random.Range(1,5)); 
@@ -207,6 +212,11 @@ public class GameManager : Singleton<GameManager>
 				yield return wwwJSON;
 				
 				var rootNode = JSON.Parse(wwwJSON.text);
+				if(rootNode == null)
+				{
+						wwwJSON.Dispose ();
+						yield break;
+				}
 				
 				
 				foreach(var node in rootNode["slots"].AsArray)
@@ -232,12 +242,14 @@ public class GameManager : Singleton<GameManager>
 				
 				wwwJSON.Dispose ();
 				
-				// Only slots 1 to 3 are downloaded, so slot 0 is never filled.
+				// Only slots 1 to 3 are downloaded, so slot 0 is never filled. A failed download
+				// leaves the previous texture in place.
 				for(int i = 1; i <= 3; i++)
 				{
 						WWW wwwImage = new WWW (preBannerImageURL[i]);
 						yield return wwwImage;
-						preBannerTextures[i] = wwwImage.texture;
+						if(string.IsNullOrEmpty(wwwImage.error))
+								preBannerTextures[i] = wwwImage.texture;
 						wwwImage.Dispose();
 				}
 		}

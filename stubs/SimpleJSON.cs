@@ -1,5 +1,6 @@
 // Stand-in for SimpleJSON, through System.Text.Json: parsing, keys, arrays and string values.
-// A missing key gives a node whose string is null and whose array is empty.
+// A missing key gives a node whose string is null and whose array is empty; text that is not JSON
+// parses to nothing.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -9,7 +10,11 @@ namespace SimpleJSON
 	{
 		public static JSONNode Parse (string text)
 		{
-			return new JSONNode (JsonDocument.Parse (text).RootElement);
+			try {
+				return new JSONNode (JsonDocument.Parse (text).RootElement);
+			} catch (JsonException) {
+				return null;
+			}
 		}
 	}
 

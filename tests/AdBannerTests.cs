@@ -56,7 +56,7 @@ public class AdBannerTests : Fixture, System.IDisposable
 	public void PreCloseBannersTakeTheirSlotFromTheLastCharacter ()
 	{
 		Serve ("ad/2.json", "{\"slots\":[" + Slot ("p4", "4.png") + Slot ("p0", "0.png") + Slot ("p1", "1.png") + Slot ("q2", "2.png?a=b") + Slot ("p3", "3.png") + "{}]}");
-		for (int i = 1; i < 4; i++)
+		for (int i = 1; i < 3; i++)
 			Serve ("img/" + i + ".png", "");
 		Boot ();
 		Engine.Run (10);
@@ -65,15 +65,17 @@ public class AdBannerTests : Fixture, System.IDisposable
 		Assert.Null (manager.GetPreBannerTexture (0));
 		Assert.Equal ("http://ads.example/img/2.png", manager.GetPreBannerTexture (2).name);
 		Assert.NotNull (manager.GetPreBannerTexture (1));
-		Assert.NotNull (manager.GetPreBannerTexture (3));
+		Assert.Null (manager.GetPreBannerTexture (3));
 	}
 
 	[Fact]
 	public void AMissingOrBrokenAdFileEndsOnlyThatFetch ()
 	{
 		Serve ("ad/47.json", "not json");
+		int open = WWW.open;
 		Boot ();
 		Engine.Run (10);
+		Assert.Equal (open, WWW.open);
 		Assert.Equal (1, Count ("WindowMainMenu(Clone)"));
 		Assert.Null (manager.GetBannerTexture (1));
 	}

@@ -300,11 +300,13 @@ namespace UnityEngine
 		public string text = "", error;
 		public byte[] bytes = new byte[0];
 		public bool isDone = true;
+		internal static int open;
 		readonly string url;
 
 		public WWW (string url)
 		{
 			this.url = url;
+			open++;
 			string root = Environment.GetEnvironmentVariable ("WWW_ROOT") ?? Path.Combine (AppContext.BaseDirectory, "www");
 			string path = url == "" ? "" : Path.Combine (root, url.Substring (url.IndexOf ("://") + 3).Split ('?')[0]);
 			if (!File.Exists (path)) {
@@ -316,11 +318,12 @@ namespace UnityEngine
 		}
 
 		public Texture2D texture {
-			get { return error == null ? new Texture2D { name = url } : null; }
+			get { return new Texture2D { name = error == null ? url : "error" }; }
 		}
 
 		public void Dispose ()
 		{
+			open--;
 		}
 	}
 }

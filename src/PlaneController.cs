@@ -198,7 +198,6 @@ public class PlaneController : MonoBehaviour {
 			PlaneController.RemoveTroop(troops.Length-1);
 			
 			fired++;
-			dropCam.transform.parent = transform;
 			
 			yield return new WaitForSeconds(0.5f);
 		}
@@ -254,7 +253,7 @@ public class PlaneController : MonoBehaviour {
         {
             // Disabled types fall through jeeps, people, tanks, bombs, and bombs falls back to
             // jeeps.
-            int rnd = Random.Range(0, 3);
+            int rnd = Random.Range(0, 4);
 
             if (rnd == 0 && !jeeps)
             {
@@ -1002,7 +1001,7 @@ public class PlaneController : MonoBehaviour {
 			float orient = Vector3.Dot(runwayNormal, transform.forward);
 			
 			if (orient < 0) {
-				Quaternion tiltFix = Quaternion.FromToRotation(transform.up, hit.normal);
+				Quaternion tiltFix = Quaternion.FromToRotation(transform.up, runwayNormal);
 				Quaternion newRotation = tiltFix*transform.rotation;
 				transform.rotation = newRotation;
 			}

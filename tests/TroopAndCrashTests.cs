@@ -55,6 +55,14 @@ public class TroopAndCrashTests : Fixture
 		Engine.Run (20);
 		Assert.False (dropCam.enabled || PlaneController.isDropping);
 
+		dropCam = Fly (p => {
+			p.startTroops = 3;
+			p.bombs = false;
+		}).transform.FindChild ("DropCam").GetComponent<Camera> ();
+		PlaneController.DeployTroops (3);
+		Engine.Run (70);
+		Assert.Null (dropCam.transform.parent);
+
 		Fly (p => p.startTroops = 4);
 		PlaneController.DeployTroops (1);
 		Engine.Run (320);
@@ -82,6 +90,10 @@ public class TroopAndCrashTests : Fixture
 		Assert.Equal (3, PlaneController.troops.Length);
 		Assert.Equal (new[] { 0, 1 }, PlaneController.troops.Take (2));
 		Assert.False (PlaneController.isDropping || plane.rigidbody.isKinematic);
+
+		plane.StartPickingTroops (60, true, true, true, true);
+		Engine.Run (2000);
+		Assert.True (PlaneController.troops.Count (troop => troop == 3) > 1);
 	}
 
 	[Fact]
@@ -117,6 +129,13 @@ public class TroopAndCrashTests : Fixture
 		Assert.True (PlaneController.crashed && Shown (plane));
 		Assert.Equal (velocity.z / 2, plane.rigidbody.velocity.z);
 		Assert.True (plane.crashParticles[0].isPlaying);
+
+		plane = Fly ();
+		Engine.Run (60);
+		plane.transform.position += Vector3.up * 100;
+		plane.transform.rotation = Quaternion.Euler (30, 0, 0);
+		Hit (plane, "OnCollisionEnter", Wall (), plane.transform.position, -Vector3.forward);
+		Assert.Equal (1, plane.transform.up.y, 3);
 
 		plane = Speed (Fly ());
 		Hit (plane, "OnCollisionStay", Wall (), plane.transform.position, -Vector3.forward);

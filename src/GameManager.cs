@@ -80,9 +80,7 @@ public class GameManager : Singleton<GameManager>
 			GameObject trooper = (GameObject) Object.Instantiate(troops[index], pos, Quaternion.identity);
 			trooper.GetComponent<Troop>().index = index;
 			trooper.GetComponent<Troop>().mode = mode;
-			if (waypoint != null)
-					trooper.GetComponent<Troop>().waypoint = waypoint;
-			else 	trooper.GetComponent<Troop>().waypoint = null;
+			trooper.GetComponent<Troop>().waypoint = waypoint;
 			
 			return trooper;
 		}
@@ -101,8 +99,7 @@ public class GameManager : Singleton<GameManager>
 
 				if (!skipStart) {
 						
-						// -1 keeps the screen from dimming while the game runs.
-						UnityEngine.Screen.sleepTimeout = -1;
+						Screen.sleepTimeout = SleepTimeout.NeverSleep;
 						PlayerInfo.Init();
 						PlayerInfo.currentPlay++;
 						
@@ -163,11 +160,11 @@ public class GameManager : Singleton<GameManager>
 				}
 				// The int overload of Random.Range excludes the maximum, so this picks a position
 				// from 1 to 4 of adCode.
-				int randomVal = (int)Mathf.RoundToInt (Random.Range(1,5)); 
+				int randomVal = Random.Range(1,5);
 
 				foreach(var node in rootNode["slots"].AsArray)
 				{
-						string slotid = (string)node["slotid"];
+						string slotid = node["slotid"];
 						if(slotid == null || slotid.Length < 2)
 								continue;
 						// Only slots whose last character matches the picked position are kept.
@@ -182,8 +179,8 @@ public class GameManager : Singleton<GameManager>
 								if(!int.TryParse(new string(slotid[slotid.Length-2],1), out bannerID) || bannerID < 0 || bannerID >= bannerURL.Length)
 										continue;
 						
-								bannerURL[bannerID] = (string)node["adurl"];
-								bannerImageURL[bannerID] = (string)node["imgurl"];
+								bannerURL[bannerID] = node["adurl"];
+								bannerImageURL[bannerID] = node["imgurl"];
 								// Dropping the query string turns "b.png?x=1" into "b.png".
 								int queryIndex = bannerImageURL[bannerID].IndexOf("?");
 								if(queryIndex >= 0)
@@ -195,7 +192,7 @@ public class GameManager : Singleton<GameManager>
 
 				// Only slots 1 to 4 are downloaded, so slot 0 keeps a null texture. A failed
 				// download leaves the previous texture in place.
-				for(int i = 1; i < 5; i++)
+				for(int i = 1; i < bannerTextures.Length; i++)
 				{
 						WWW wwwImage = new WWW (bannerImageURL[i]);
 						yield return wwwImage;
@@ -221,7 +218,7 @@ public class GameManager : Singleton<GameManager>
 				
 				foreach(var node in rootNode["slots"].AsArray)
 				{
-						string slotid = (string)node["slotid"];
+						string slotid = node["slotid"];
 						
 						if(slotid == null || slotid.Length < 1)
 								continue;
@@ -232,8 +229,8 @@ public class GameManager : Singleton<GameManager>
 						if(!int.TryParse(new string(slotid[slotid.Length-1],1), out bannerID) || bannerID < 0 || bannerID >= preBannerURL.Length)
 								continue;
 						
-						preBannerURL[bannerID] = (string)node["adurl"];
-						preBannerImageURL[bannerID] = (string)node["imgurl"];
+						preBannerURL[bannerID] = node["adurl"];
+						preBannerImageURL[bannerID] = node["imgurl"];
 						int queryIndex = preBannerImageURL[bannerID].IndexOf("?");
 						if(queryIndex >= 0)
 								preBannerImageURL[bannerID] = preBannerImageURL[bannerID].Substring(0, queryIndex);
@@ -244,7 +241,7 @@ public class GameManager : Singleton<GameManager>
 				
 				// Only slots 1 to 3 are downloaded, so slot 0 is never filled. A failed download
 				// leaves the previous texture in place.
-				for(int i = 1; i <= 3; i++)
+				for(int i = 1; i < preBannerTextures.Length; i++)
 				{
 						WWW wwwImage = new WWW (preBannerImageURL[i]);
 						yield return wwwImage;
@@ -357,12 +354,9 @@ public class GameManager : Singleton<GameManager>
 
 				
 				float loadingTime = 0;
-				bool  adPopExpected = false;
 				
 				
 				if (interstitialPending) {
-						adPopExpected = true;
-
 						do {
 				
 								loadingTime += Time.deltaTime;
@@ -418,11 +412,8 @@ public class GameManager : Singleton<GameManager>
 
 
 				float loadingTime = 0;
-				bool  adPopExpected = false;
 				
 				if (interstitialPending) {
-						adPopExpected = true;
-
 						do {
 				
 								loadingTime += Time.deltaTime;

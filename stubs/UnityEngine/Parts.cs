@@ -261,6 +261,11 @@ namespace UnityEngine
 		public static int sleepTimeout;
 	}
 
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+	}
+
 	public static class PlayerPrefs
 	{
 		const string file = "PlayerPrefs.txt";

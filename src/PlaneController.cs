@@ -387,57 +387,57 @@ public class PlaneController : MonoBehaviour {
 		troops = new int[0];
 		
 		for (int i = 0; i < startTroops; i++) {
-			int validTroopers = Random.Range(0, GameManager.Instance.troops.Length);
+			int troopType = Random.Range(0, GameManager.Instance.troops.Length);
 			
-			if (validTroopers == 0 && jeeps == false) {
-				validTroopers++;
+			if (troopType == 0 && jeeps == false) {
+				troopType++;
 			}
 			
-			if (validTroopers == 1 && people == false) {
-				validTroopers++;
+			if (troopType == 1 && people == false) {
+				troopType++;
 			}
 			
-			if (validTroopers == 2 && tanks == false) {
-				validTroopers++;
+			if (troopType == 2 && tanks == false) {
+				troopType++;
 			}
 			
-			if (validTroopers == 3 && bombs == false) {
-				validTroopers++;
+			if (troopType == 3 && bombs == false) {
+				troopType++;
 			}
 
-			if (validTroopers == 4 && ammo == false) {
-				validTroopers++;
+			if (troopType == 4 && ammo == false) {
+				troopType++;
 			}
 
-			if (validTroopers == 5 && med == false) {
-				validTroopers = 0;
+			if (troopType == 5 && med == false) {
+				troopType = 0;
 			}
 
 
 			// The first four slots become jeeps, people, tanks and bombs when each is enabled.
 			if (i < 4) {
 				if (jeeps == true && i == 0) {
-					validTroopers = 0;
+					troopType = 0;
 				}
 				if (people == true && i == 1) {
-					validTroopers = 1;
+					troopType = 1;
 				}
 				if (tanks == true && i == 2) {
-					validTroopers = 2;
+					troopType = 2;
 				}
 				if (bombs == true && i == 3) {
-					validTroopers = 3;
+					troopType = 3;
 				}
 				if (ammo == true && i == 4) {
-					validTroopers = 4;
+					troopType = 4;
 				}
 				if (med == true && i == 5) {
-					validTroopers = 5;
+					troopType = 5;
 				}
 			}
 
 			//Random Trooper	
-			AddTroop(validTroopers);
+			AddTroop(troopType);
 		}
         isDropping = false;
         gateInitialRotation = backDoor.localRotation;
@@ -456,7 +456,7 @@ public class PlaneController : MonoBehaviour {
 
         planeSize = meshFilter.sharedMesh.bounds.size;
 
-        force = GetComponent("ConstantForce") as ConstantForce;
+        force = GetComponent<ConstantForce>();
 
         initialGravityForce = force.force.y;
 
@@ -464,8 +464,7 @@ public class PlaneController : MonoBehaviour {
 
         rigidbody.centerOfMass = centerOfMass.localPosition;
 
-        // -1 is SleepTimeout.NeverSleep, which keeps the screen on during tilt play.
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         propellerThrottle = idealThrottle = throttle = saveThrot = this.startThrottle;
         savePos = transform.position;
@@ -557,7 +556,7 @@ public class PlaneController : MonoBehaviour {
 		groundFlag = Mathf.RoundToInt(grounded);
 		
 		// Turns the wheel count into a fraction. For example, 3 of 4 gives 0.75.
-		grounded /= (float)(frontWheels.Length + rearWheels.Length);
+		grounded /= frontWheels.Length + rearWheels.Length;
 		
 		// Restarts the engine-start sound while throttle is still zero, so it plays from low pitch
 		// until throttle begins to rise.
@@ -592,7 +591,6 @@ public class PlaneController : MonoBehaviour {
 	    float upStatus = Mathf.Abs(upCheck);
 		
 		localVelocity = transform.InverseTransformDirection(rigidbody.velocity);
-		Vector3 localAngVel = transform.InverseTransformDirection(rigidbody.angularVelocity);
 		
 		if (takeOff) {
 			if (groundFlag > 0) {
@@ -650,11 +648,11 @@ public class PlaneController : MonoBehaviour {
 		gravity = 1-takeOffPower;
 		// Gravity scale is 1 - takeOffPower - 0.5*|forward.y|, clamped to 0..1. For example, half
 		// takeoff speed in level flight gives 0.5, and reaching takeOffSpeed gives 0.
-		float force = Mathf.Clamp01(gravity-0.5f*upStatus);
+		float gravityScale = Mathf.Clamp01(gravity-0.5f*upStatus);
 		
-		var gravForce = this.force.force;
-		gravForce.y = this.initialGravityForce*force;
-		this.force.force = gravForce;
+		var gravForce = force.force;
+		gravForce.y = initialGravityForce*gravityScale;
+		force.force = gravForce;
 		
 		//Propeller
 		if (idealThrottle > propellerThrottle)
@@ -715,7 +713,6 @@ public class PlaneController : MonoBehaviour {
 				distance3 = (-rearWheels[1].transform.InverseTransformPoint(wheelHit.point).y - rearWheels[1].radius)/rearWheels[1].suspensionDistance;
 			}
 			
-			float strength = 15;
 			// Uneven extension between the two sides pushes down, scaled by mass, one plane-width
 			// out on the side that needs it.
 			float rollForce = ((distance1-distance0) + (distance3-distance2))/2;
@@ -802,19 +799,11 @@ public class PlaneController : MonoBehaviour {
 		// example, takeOffPower 0.75 gives 0.5.
 		float forceMultiplier = Mathf.Clamp01((takeOffPower-0.5f)/0.5f);
 		
-		float force2 = vertTilt*upStrength*forceMultiplier;
-		transform.Rotate (Vector3.right * force2 * Time.deltaTime, Space.Self);
+		float turnForce = vertTilt*upStrength*forceMultiplier;
+		transform.Rotate (Vector3.right * turnForce * Time.deltaTime, Space.Self);
 		
-		if (localAngVel.x > -maxUpSpeed && force2 < 0) {
-
-		}
-		
-		if (localAngVel.x < maxUpSpeed && force2 > 0) {
-
-		}
-		
-		force2 = -horiTilt*tiltStrength*forceMultiplier;
-		transform.Rotate (Vector3.up * force2 * Time.deltaTime, Space.Self);
+		turnForce = -horiTilt*tiltStrength*forceMultiplier;
+		transform.Rotate (Vector3.up * turnForce * Time.deltaTime, Space.Self);
 		
 		if (takeOff) {
 			Vector3 eulerBalance = body.localEulerAngles;
@@ -827,8 +816,6 @@ public class PlaneController : MonoBehaviour {
 			
 			body.localEulerAngles = eulerBalance;
 		}
-		
-		float angleBank = Vector3.Dot(transform.right, Vector3.up);
 		
 		// Velocity is set outright every physics step, so speed follows throttle directly and
 		// collisions or forces never carry over. The downward term is the only sink. For example,
@@ -947,11 +934,11 @@ public class PlaneController : MonoBehaviour {
 		// Starts another one-second timer every frame while set. The first to finish clears the
 		// flag, so collisions are ignored for about one second after spawn, respawn or TurnOn.
 		if (turnOffProtect) {
-			StartCoroutine(WearOffprotection());
+			StartCoroutine(WearOffProtection());
 		}
 	}
 
-	IEnumerator WearOffprotection () {
+	IEnumerator WearOffProtection () {
 		yield return new WaitForSeconds(1f);
 		turnOffProtect = false;
 	}
@@ -1038,28 +1025,28 @@ public class PlaneController : MonoBehaviour {
 			Renderer[] renderers = GetComponentsInChildren<Renderer>();
 			
 			foreach (var rend in renderers) {
-				bool sell = false;
+				bool isParticle = false;
 				
 				for (int i = 0; i < crashParticles.Length; i++) {
-					sell = false;
+					isParticle = false;
 					
 					if (rend.transform == crashParticles[i].transform) {
-						sell = true;
+						isParticle = true;
 						break;
 					}
 				}
 				
-				if (!sell) {
+				if (!isParticle) {
 					rend.enabled = false;
 				}
 			}
 			
 			debris = (GameObject)Instantiate(crashedModel, transform.position, transform.rotation);
 
-			Rigidbody[] debrisr = debris.GetComponentsInChildren<Rigidbody>();
+			Rigidbody[] debrisBodies = debris.GetComponentsInChildren<Rigidbody>();
 
-			if(debrisr != null)
-				foreach (var rb in debrisr) {
+			if(debrisBodies != null)
+				foreach (var rb in debrisBodies) {
 					rb.velocity = rigidbody.velocity;
 				}
 			

@@ -3,10 +3,6 @@ using UnityEngine;
 public class AltitudeText : MonoBehaviour {
 	private UILabel label;
 
-	public AltitudeText() {
-					
-	}
-	
 	void Start () {
 		label = GetComponent<UILabel>();
 	}

@@ -3,7 +3,7 @@ using UnityEngine;
 public class Defeat : IGameState
 {
 
-	public void Initialize (int attackIndex){
+	public void Initialize (int index){
 		
 	}
 	

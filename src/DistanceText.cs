@@ -11,8 +11,7 @@ public class DistanceText : MonoBehaviour
 
     void Update()
     {
-        float a = PlaneController.distance;
         // Example: distance 1000 shows "5.40m"; "n2" adds culture-specific group separators.
-        label.text = ((a / 100) * 0.54f).ToString("n2") + "m";
+        label.text = ((PlaneController.distance / 100) * 0.54f).ToString("n2") + "m";
     }
 }

@@ -10,13 +10,11 @@ public class Victory : IGameState
 	{
 		Time.timeScale = 0.0f;
 
-		GameObject window;
-		
 		// Levels up to 21 get the normal victory window, and later levels get the end-game window.
 		if (Singleton<GameManager>.Instance.currentLevelIndex <= 21)
-			window = Object.Instantiate (Singleton<GameManager>.Instance.prefabs.windowVictory) as GameObject;
+			Object.Instantiate (Singleton<GameManager>.Instance.prefabs.windowVictory);
 		else
-			window = Object.Instantiate (Singleton<GameManager>.Instance.prefabs.windowEndGame) as GameObject;
+			Object.Instantiate (Singleton<GameManager>.Instance.prefabs.windowEndGame);
 		
 		SoundManager.Instance.StopLoopedSound ();
 	
